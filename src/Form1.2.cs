@@ -320,7 +320,7 @@ namespace WinFormsApp1
                 // Loads the whole file into memory at once; no size check happens here. A missing
                 // path or denied access throws, and the catch turns that into a "Local Error"
                 // message.
-                byte[] pdfBytes = await File.ReadAllBytesAsync(filePath);
+                byte[] pdfBytes = await Task.Run(() => File.ReadAllBytes(filePath));
                 // Base64 grows the payload by about a third: n bytes become 4 × ceil(n / 3)
                 // characters. A 3,000,000-byte PDF becomes a 4,000,000-character string, held
                 // alongside the byte array until both go out of scope.

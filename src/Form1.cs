@@ -468,7 +468,7 @@ namespace WinFormsApp1
                 // The session id is both stored as the current session and passed as the key input
                 // for decrypting the persistent API key. A null result from the decryption is
                 // rejected on the next line.
-                currentUserSessionId = loginData.session_id; _tempSessionDecryptedPersistentApiKey = UserSpecificCryptoManager.DecryptDataWithSessionToken(loginData.persistent_api_key_b64, loginData.session_id);
+                currentUserSessionId = loginData.session_id; _remainingUsages = loginData.remaining_usages; _tempSessionDecryptedPersistentApiKey = UserSpecificCryptoManager.DecryptDataWithSessionToken(loginData.persistent_api_key_b64, loginData.session_id);
                 if (_tempSessionDecryptedPersistentApiKey == null) { MessageBox.Show("Security error.", "Login Failed", MessageBoxButtons.OK, MessageBoxIcon.Error); return; }
                 // When the server sends no selected_language, the interview language falls back to
                 // "python".
@@ -497,6 +497,7 @@ namespace WinFormsApp1
                 }
             }
             catch (Exception ex) { MessageBox.Show($"An error occurred during login: {ex.Message}", "Login Failed", MessageBoxButtons.OK, MessageBoxIcon.Error); }
+            finally { SetLoginControlsEnabled(true); }
         }
         #endregion
     }
