@@ -466,8 +466,8 @@ namespace WinFormsApp1
                 // null, the login is treated as a server error.
                 if (loginData?.session_id == null || loginData.persistent_api_key_b64 == null) { MessageBox.Show("Login failed: Invalid response from server.", "Login Failed", MessageBoxButtons.OK, MessageBoxIcon.Error); return; }
                 // The session id is both stored as the current session and passed as the key input
-                // for decrypting the persistent API key. A null result from the decryption is
-                // rejected on the next line.
+                // for decrypting the persistent API key, and the remaining usages are kept for the
+                // usage check below. A null result from the decryption is rejected on the next line.
                 currentUserSessionId = loginData.session_id; _remainingUsages = loginData.remaining_usages; _tempSessionDecryptedPersistentApiKey = UserSpecificCryptoManager.DecryptDataWithSessionToken(loginData.persistent_api_key_b64, loginData.session_id);
                 if (_tempSessionDecryptedPersistentApiKey == null) { MessageBox.Show("Security error.", "Login Failed", MessageBoxButtons.OK, MessageBoxIcon.Error); return; }
                 // When the server sends no selected_language, the interview language falls back to
