@@ -360,7 +360,9 @@ namespace WinFormsApp1
 
         private void llblGetApiKey_LinkClicked(object? sender, LinkLabelLinkClickedEventArgs e)
         {
-            Process.Start(new ProcessStartInfo("https://aistudio.google.com/app/apikey") { UseShellExecute = true });
+            const string apiKeyPage = "https://aistudio.google.com/app/apikey";
+            try { Process.Start(new ProcessStartInfo(apiKeyPage) { UseShellExecute = true }); }
+            catch (Exception) { SetRegisterStatus($"Could not open a browser. Open {apiKeyPage} to get a key.", true); }
         }
         #endregion
 
