@@ -56,8 +56,13 @@ namespace WinFormsApp1
             // The helper sets the style and then appends the text, so each run carries only the
             // font and colour passed with it. The bool chooses whether the run closes a paragraph
             // or runs straight into the next append on the same line.
+            bool lineOpen = false;
             Action<string, Font, Color, bool> append = (text, font, color, isNewLine) =>
             {
+                // A run that follows a false run and does not start with a space is a subsection's
+                // body: its bold label is first closed with a single line break.
+                if (lineOpen && !text.StartsWith(" ")) rtbTerms.AppendText(Environment.NewLine);
+                lineOpen = !isNewLine;
                 // Both the font and the colour are set before every append. No run depends on the
                 // style the previous run left behind, so runs can be reordered without their look
                 // changing.
@@ -69,9 +74,9 @@ namespace WinFormsApp1
                 rtbTerms.SelectionColor = color;
                 // When isNewLine is true, two line breaks are added, not one, which leaves a blank
                 // line between paragraphs. When it is false nothing is added, so the next append
-                // continues on the same line. For example, a false run "1.1 \"Affiliate\""
-                // followed by a true run " means any entity..." shows as one line, bold term then
-                // body, and then a blank line.
+                // continues on the same line if it starts with a space. For example, a false run
+                // "1.1 \"Affiliate\"" followed by a true run " means any entity..." shows as one
+                // line, bold term then body, and then a blank line.
                 rtbTerms.AppendText(text + (isNewLine ? Environment.NewLine + Environment.NewLine : ""));
             };
 
@@ -133,8 +138,8 @@ namespace WinFormsApp1
             append("2. ELIGIBILITY AND SCOPE OF AGREEMENT", sectionHeaderFont, UITheme.AccentColor, true);
             // Subsections use the same label-then-body pattern, with the bold heading appended
             // with false and the body on the next source line with true. Here the body strings do
-            // not start with a space, so heading and body are joined exactly as the two strings
-            // are written, in one paragraph.
+            // not start with a space, so the body starts on the line under its heading, in one
+            // paragraph.
             append("2.1 Eligibility", boldFont, UITheme.TextColor, false);
             append("You must be at least 18 years of age and have the legal capacity to enter into a binding contract to use the Services. If you are under the age of 18, you may only use the Services with the consent and supervision of a parent or legal guardian who agrees to be bound by these Terms.", normalFont, UITheme.TextColor, true);
             append("2.2 Scope", boldFont, UITheme.TextColor, false);
