@@ -111,10 +111,10 @@ namespace WinFormsApp1
             // Status Label
             lblRegisterStatus = new Label { Text = "", ForeColor = UITheme.MutedTextColor, Font = UITheme.SmallFont, AutoSize = false, TextAlign = ContentAlignment.MiddleCenter, Margin = new Padding(0, 14, 0, 0), Height = 40 };
 
-            // 1. CREATE A CONTAINER for the controls and set its width
+            // A container for the controls, with its width set
             Panel registerControlsContainer = new Panel { MaximumSize = new Size(300, 0), AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Anchor = AnchorStyles.Top };
 
-            // 2. A single FlowLayout to hold all controls in order
+            // A single FlowLayout to hold all controls in order
             FlowLayoutPanel flowRegisterControls = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Dock = DockStyle.Fill, WrapContents = false };
             // The order of this array is the top-to-bottom order of the fields on screen, each
             // caption directly above its input.
@@ -127,16 +127,16 @@ namespace WinFormsApp1
                 lblRegisterOtp, stylePanelOtp
             });
 
-            // 3. Add the content to the container
+            // Add the content to the container
             registerControlsContainer.Controls.Add(flowRegisterControls);
 
-            // 4. Create the scrollable area to hold our container
+            // Create the scrollable area to hold our container
             Panel scrollableArea = new Panel { Dock = DockStyle.Fill, AutoScroll = true, BackColor = Color.Transparent };
             // The container sits inside an auto-scrolling panel, so a short window scrolls the
             // fields instead of clipping them.
             scrollableArea.Controls.Add(registerControlsContainer);
 
-            // 5. Center the container's horizontal position
+            // Center the container's horizontal position
             scrollableArea.Resize += (s, e) => {
                 // Example: a client width of 500 and a container width of 300 give Left = 100. Top
                 // follows AutoScrollPosition.Y, which is zero or negative once scrolled, so a
