@@ -195,7 +195,7 @@ namespace WinFormsApp1
         {
             panelModeSelection = new Panel { Name = "panelModeSelection", BackColor = UITheme.FormBackground, Padding = new Padding(30), Visible = false, Dock = DockStyle.Fill };
             var layout = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 1, RowCount = 6 };
-            for (int row = 0; row < 6; row++)
+            for (int row = 0; row < layout.RowCount; row++)
                 layout.RowStyles.Add(row == 4 ? new RowStyle(SizeType.Percent, 100f) : new RowStyle(SizeType.AutoSize));
 
             lblCurrentMode = new Label { Font = UITheme.TitleFont, ForeColor = UITheme.TextColor, AutoSize = true, Margin = new Padding(0, 0, 0, 10) };
